@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
-using BELMEVEL_AnalyticsApp;
 using BELMEVEL.Analytics.Logging;
 
 namespace BELMEVEL.Analytics.BusinessObjects

@@ -13,7 +13,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
             /// Deletes one cube assignment of a user. Failures come back as an error string instead
             /// of an exception, so callers must check the result.
             /// </summary>
-            public class UserCubeClass
+            public partial class UserCubeClass
             {
                 #region Public Methods
 

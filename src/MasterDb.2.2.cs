@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.SqlClient;
 
 using BELMEVEL.Analytics.Logging;
-using BELMEVEL.Analytics.Olap2005.Dimensions;
 
 
 namespace BELMEVEL.Analytics.BusinessObjects

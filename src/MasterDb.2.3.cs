@@ -39,7 +39,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
                     try
                     {
                         // Get the list of all template assignments from the database
-                        return Helper.CallFillDataSet("sysaf_UserTemplates_Select", "UserTemplateDetails");
+                        return Helper.CallFillDataSet("sysaf_UserTemplates_Select", "UserTemplateDetails", null);
                     }
                     catch (Exception e)
                     {

@@ -39,7 +39,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
                 try
                 {
                     // Get the list of all variables from the database
-                    return Helper.CallFillDataSet("sysaf_VariableMaster_Select", "VariableDetails");
+                    return Helper.CallFillDataSet("sysaf_VariableMaster_Select", "VariableDetails", null);
                 }
                 catch (Exception e)
                 {

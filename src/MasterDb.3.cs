@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 
 using BELMEVEL.Analytics.Utilities;
+using BELMEVEL.Analytics.Logging;
 
 namespace BELMEVEL.Analytics.BusinessObjects
 {

@@ -39,7 +39,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
                 try
                 {
                     // Get the list of all views from the database
-                    return Helper.CallFillDataSet("sysaf_ViewMaster_Select", "ViewDetails");
+                    return Helper.CallFillDataSet("sysaf_ViewMaster_Select", "ViewDetails", null);
                 }
                 catch (Exception e)
                 {

@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 
 using BELMEVEL.Analytics.Utilities;
+using BELMEVEL.Analytics.Logging;
 
 namespace BELMEVEL.Analytics.BusinessObjects
 {
@@ -14,7 +15,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 			/// Data access for book categories and, through the nested class, the views that belong
 			/// to each category. Every call goes through a stored procedure.
 			/// </summary>
-			public class BookCategoryClass
+			public partial class BookCategoryClass
 			{
 				/// <summary>
 				/// The log name is built from the enclosing class's name, so log entries show the

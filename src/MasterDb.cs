@@ -9,8 +9,6 @@ using BELMEVEL.Analytics.Olap2008;
 using BELMEVEL.Analytics.Olap2012;
 using BELMEVEL.Analytics.Olap2014;
 using BELMEVEL.Analytics.Logging;
-using BELMEVEL.Analytics.Database;
-using BELMEVEL.Analytics.Utilities.Serialization;
 
 namespace BELMEVEL.Analytics.BusinessObjects
 {

@@ -16,7 +16,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
       /// Groups the calls that change the definitions of one report template. Each method turns a
       /// failure into a return value instead of throwing.
       /// </summary>
-      public class TemplateDefinitionsClass
+      public partial class TemplateDefinitionsClass
       {
         /// <summary>
         /// Nested under the template class name so that log entries show where this method sits in

@@ -6,6 +6,7 @@ using System.Text;
 
 using System.Data.SqlClient;
 using System.ServiceModel;
+using BELMEVEL.Analytics.Logging;
 
 
 namespace BELMEVEL.Analytics.BusinessObjects
