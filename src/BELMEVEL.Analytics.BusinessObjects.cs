@@ -595,17 +595,13 @@ namespace BELMEVEL.Analytics.BusinessObjects
 				// commit together or a failure in any piece rolls back the ones already run.
 				tr = cn.BeginTransaction();
 
-				// Splitting is plain text matching on "GO" with no regard to line position, so any
-				// identifier, string literal or comment containing those two letters is also cut
-				// apart. Empty pieces are dropped, for example "A GO GO B" yields "A ", " " and "
-				// B".
-				string[] sScript = Script.Split(new string[] { "GO" }, StringSplitOptions.RemoveEmptyEntries);
+				// The script is split on the lines that hold only GO, in any case.
+				string[] sScript = System.Text.RegularExpressions.Regex.Split(Script, @"^\s*GO\s*$", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 
 				for (int i = 0; i < sScript.Length; i++)
 				{
-					// A piece consisting only of a line break is skipped, but a piece of spaces or
-					// other whitespace is still sent to the server as its own command.
-					if(string.Compare(sScript[i], "\r\n") != 0)
+					// A piece of whitespace only is skipped.
+					if (!string.IsNullOrWhiteSpace(sScript[i]))
 						SqlHelper.ExecuteNonQuery(tr, CommandType.Text, sScript[i]);
 				}
 
@@ -1025,7 +1021,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 		/// <param name="Password">If Sql authentication is used then this is the password.  This is ignored if Windows authentication is used.</param>
 		/// <param name="DatabaseName">The name of the SQL database.</param>
 		/// <param name="Script">This is the Sql script text to be executed.</param>
-		/// <param name="SplitScript">A value indicating whether the script should be split in the string "GO".  This will normally be false only for CALL type Sql scripts.</param>
+		/// <param name="SplitScript">A value indicating whether the script should be split on the lines that hold only "GO".  This will normally be false only for CALL type Sql scripts.</param>
 		internal static void SaveSqlScriptToDisk(string ServerName,
 												bool UseNTSecurity,
 												string LoginId,

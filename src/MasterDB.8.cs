@@ -960,7 +960,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
                     // The definitions go before the master row. If this call throws, the master
                     // delete is skipped and an error string is returned. Its own return value is
                     // not checked.
-                    Definitions.Delete(TemplateId);
+                    Definitions.DeleteByTemplate(TemplateId);
                     // This runs only after the definitions call has returned without throwing.
                     Helper.CallExecuteNonQuery("sysaf_TemplateMaster_Delete", commandParameters);
                     return string.Empty;

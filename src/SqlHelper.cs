@@ -19,7 +19,10 @@ namespace BELMEVEL.Analytics.Data
         {
             using (SqlCommand command = CreateCommand(connection, null, commandType, commandText, commandParameters))
             {
-                return command.ExecuteNonQuery();
+                int rows = command.ExecuteNonQuery();
+                // Detach the parameters, so that a caller can send the same ones again.
+                command.Parameters.Clear();
+                return rows;
             }
         }
 
@@ -55,6 +58,7 @@ namespace BELMEVEL.Analytics.Data
                     adapter.TableMappings.Add(i == 0 ? "Table" : "Table" + i, tableNames[i]);
                 }
                 adapter.Fill(dataSet);
+                command.Parameters.Clear();
             }
         }
 

@@ -649,6 +649,13 @@ namespace BELMEVEL.Analytics.BusinessObjects
             try
             {
                 string RecoveryMethod = string.Empty;
+                using (SqlConnection TempConn = Helper.GetConnectionString(ServerName, UseNTSecurity, LoginId, Password, string.Empty))
+                {
+                    SqlCommand Command = new SqlCommand("SELECT recovery_model_desc FROM sys.databases WHERE name = @DatabaseName", TempConn);
+                    Command.Parameters.AddWithValue("@DatabaseName", (object)DatabaseName ?? DBNull.Value);
+                    TempConn.Open();
+                    RecoveryMethod = Convert.ToString(Command.ExecuteScalar());
+                }
                 return RecoveryMethod;
             }
             catch (Exception ex)
@@ -675,10 +682,11 @@ namespace BELMEVEL.Analytics.BusinessObjects
 
                 if (SplitScript)
                 {
-                    string[] SplitStrings = Script.Split(new string[] { "GO" }, StringSplitOptions.RemoveEmptyEntries);
+                    // Split on the lines that hold only GO, in any case; pieces of whitespace only are skipped.
+                    string[] SplitStrings = System.Text.RegularExpressions.Regex.Split(Script, @"^\s*GO\s*$", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                     for (int Index = 0; Index < SplitStrings.Length; Index++)
                     {
-                        if (string.Compare(SplitStrings[Index], "\r\n") != 0)
+                        if (!string.IsNullOrWhiteSpace(SplitStrings[Index]))
                         {
                             Helper.CallExecuteNonQuery(ServerName, UseNTSecurity, LoginId, Password, DatabaseName, SplitStrings[Index]);
                         }
@@ -743,10 +751,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
             SqlConnection sqlCon = null;
             try
             {
-                string strScript = SqlScript.ToString().ToLower();
-                int sqlLength = strScript.Length;
-                int sqlNaLength = strScript.Replace("go", "").Length;
-                _ConvertSiteMax = (sqlLength - sqlNaLength) / 2;
+                _ConvertSiteMax = System.Text.RegularExpressions.Regex.Matches(SqlScript, @"^\s*go\s*$", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase).Count;
                 string filepath = Path.GetTempPath();
                 if (!Directory.Exists(filepath)) { Directory.CreateDirectory(filepath); }
                 if (!Directory.Exists(filepath)) { throw new Exception("Could not retrieve the temp folder path."); }
@@ -965,12 +970,16 @@ namespace BELMEVEL.Analytics.BusinessObjects
                 switch (iVersion)
                 {
                     case 9:
+                        dsReturnValue = Helper.DataOlap2005Object().GetDatabaseObjects(OLAPServerName, OLAPDatabaseName);
                         break;
                     case 10:
+                        dsReturnValue = Helper.DataOlap2008Object().GetDatabaseObjects(OLAPServerName, OLAPDatabaseName);
                         break;
                     case 11:
+                        dsReturnValue = Helper.DataOlap2012Object().GetDatabaseObjects(OLAPServerName, OLAPDatabaseName);
                         break;
                     case 12:
+                        dsReturnValue = Helper.DataOlap2014Object().GetDatabaseObjects(OLAPServerName, OLAPDatabaseName);
                         break;
                 }
                 return dsReturnValue;
