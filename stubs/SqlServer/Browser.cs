@@ -18,7 +18,7 @@ internal static class Browser
             return;
         }
 
-        byte[] data = Encoding.UTF8.GetBytes($"ServerName;{serverName};InstanceName;{instanceName};IsClustered;No;Version;16.0.1000.6;tcp;{tcpPort};;");
+        byte[] data = Encoding.UTF8.GetBytes($"ServerName;{serverName};InstanceName;{instanceName};IsClustered;No;Version;12.0.2000.8;tcp;{tcpPort};;");
         byte[] response = new byte[3 + data.Length];
         response[0] = 0x05; // SVR_RESP
         response[1] = (byte)data.Length;
