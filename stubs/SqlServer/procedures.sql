@@ -1,3 +1,6 @@
+-- Part of the SQL Server stand-in: the tables (created in every database when it is first opened) and the
+-- stored procedures that the back end calls, in SQLite's SQL over @parameters (a parameter not sent is NULL;
+-- the last result set goes back). A section runs to the next "-- TABLE" or "-- PROCEDURE" line.
 -- TABLE sysjobs
 CREATE TABLE IF NOT EXISTS sysjobs (job_id INTEGER PRIMARY KEY, name NVARCHAR(128) NOT NULL UNIQUE, enabled INT, description NVARCHAR(512), category_name NVARCHAR(128), date_created DATETIME, date_modified DATETIME);
 -- TABLE sysjobsteps
