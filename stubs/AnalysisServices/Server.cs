@@ -40,7 +40,7 @@ namespace Microsoft.AnalysisServices
             Databases = new DatabaseCollection(this);
             foreach (string file in Directory.GetFiles(folder, "*.xml"))
             {
-                Databases.Add(new Database(XElement.Load(file), true));
+                Databases.Add(new Database(XElement.Load(file)));
             }
             _folder = folder;
         }
@@ -116,12 +116,10 @@ namespace Microsoft.AnalysisServices
     public class Database
     {
         private XElement _definition;
-        private bool _onServer;
 
-        internal Database(XElement definition, bool onServer)
+        internal Database(XElement definition)
         {
             _definition = definition;
-            _onServer = onServer;
         }
 
         internal Server Parent { get; set; }
@@ -132,18 +130,14 @@ namespace Microsoft.AnalysisServices
 
         public Database Clone()
         {
-            return new Database(new XElement(_definition), false);
+            return new Database(new XElement(_definition));
         }
 
-        // Creates the database the first time, alters it after; the stand-in always sends the whole definition.
+        // Creates a database added to the server's Databases (CloneDatabase's copy) with its whole definition.
         public void Update(UpdateOptions options)
         {
             XNamespace ns = Xmla.Engine;
-            XElement definition = new XElement(ns + "ObjectDefinition", new XElement(_definition));
-            Parent.Run(_onServer
-                ? new XElement(ns + "Alter", new XElement(ns + "Object", new XElement(ns + "DatabaseID", ID)), definition)
-                : new XElement(ns + "Create", definition));
-            _onServer = true;
+            Parent.Run(new XElement(ns + "Create", new XElement(ns + "ObjectDefinition", new XElement(_definition))));
         }
 
         public void Drop()

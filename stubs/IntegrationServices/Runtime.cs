@@ -213,12 +213,10 @@ namespace Microsoft.SqlServer.Dts.Runtime
     {
         internal DtsProperty(string name) { Name = name; }
         public string Name { get; }
-        public void SetValue(object o, object value) => Property(o, out var task).SetValue(task, value);
-
-        private System.Reflection.PropertyInfo Property(object o, out object task)
+        public void SetValue(object o, object value)
         {
-            task = ((TaskHost)o).InnerObject;
-            return task.GetType().GetProperty(Name) ?? throw new ArgumentException("The task has no property \"" + Name + "\".");
+            object task = ((TaskHost)o).InnerObject;
+            (task.GetType().GetProperty(Name) ?? throw new ArgumentException("The task has no property \"" + Name + "\".")).SetValue(task, value);
         }
     }
 
