@@ -71,6 +71,9 @@ namespace BELMEVEL.Analytics.Host
             }
 
             ServicePointManager.DefaultConnectionLimit = 100;
+            // Each running call and its relay hold a pool thread until it ends; Mono adds threads only slowly,
+            // so a ConvertSiteCount arriving during a ConvertSiteSQL would otherwise wait for seconds.
+            ThreadPool.SetMinThreads(50, 50);
             HttpListener relay = new HttpListener();
             relay.Prefixes.Add(address);
             relay.Start();
