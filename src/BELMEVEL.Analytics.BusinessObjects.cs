@@ -26,6 +26,11 @@ namespace BELMEVEL.Analytics.BusinessObjects
 		private static string ClassName = "BELMEVEL.Analytics.BusinessObjects.BusinessHelper";
 
 		/// <summary>
+		/// A line that holds only GO, in any case: the end of one batch of a script.
+		/// </summary>
+		internal static readonly System.Text.RegularExpressions.Regex GoLine = new System.Text.RegularExpressions.Regex(@"^\s*GO\s*$", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+
+		/// <summary>
 		/// Reference to the DataOlap2005 object.
 		/// </summary>
 		static private DataOlap2005 oOlap2005 = null;
@@ -596,7 +601,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 				tr = cn.BeginTransaction();
 
 				// The script is split on the lines that hold only GO, in any case.
-				string[] sScript = System.Text.RegularExpressions.Regex.Split(Script, @"^\s*GO\s*$", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+				string[] sScript = GoLine.Split(Script);
 
 				for (int i = 0; i < sScript.Length; i++)
 				{

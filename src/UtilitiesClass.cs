@@ -683,7 +683,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
                 if (SplitScript)
                 {
                     // Split on the lines that hold only GO, in any case; pieces of whitespace only are skipped.
-                    string[] SplitStrings = System.Text.RegularExpressions.Regex.Split(Script, @"^\s*GO\s*$", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                    string[] SplitStrings = Helper.GoLine.Split(Script);
                     for (int Index = 0; Index < SplitStrings.Length; Index++)
                     {
                         if (!string.IsNullOrWhiteSpace(SplitStrings[Index]))
@@ -751,7 +751,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
             SqlConnection sqlCon = null;
             try
             {
-                _ConvertSiteMax = System.Text.RegularExpressions.Regex.Matches(SqlScript, @"^\s*go\s*$", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase).Count;
+                _ConvertSiteMax = Helper.GoLine.Matches(SqlScript).Count;
                 string filepath = Path.GetTempPath();
                 if (!Directory.Exists(filepath)) { Directory.CreateDirectory(filepath); }
                 if (!Directory.Exists(filepath)) { throw new Exception("Could not retrieve the temp folder path."); }
