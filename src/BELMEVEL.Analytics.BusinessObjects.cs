@@ -856,13 +856,9 @@ namespace BELMEVEL.Analytics.BusinessObjects
 			{
 				string oReturn = string.Empty;
 
-				// This overload ignores the server, login, password and database it was given and
-				// always connects with the Master settings; the passed values only appear in the
-				// log entry.
-				cn = GetConnectionString(MasterSqlServer, MasterUseNTSecurity, MasterSqlLoginId, MasterSqlPassword, MasterDatabase);
-				// ToString is called on the scalar result directly, so a command that returns no
-				// rows makes this throw instead of returning an empty string.
-				oReturn = SqlHelper.ExecuteScalar(cn, CommandType.Text, cmdText).ToString();
+				cn = GetConnectionString(ServerName, UseNTSecurity, LoginId, Password, DatabaseName);
+				// A command that returns no rows, or a null first column, gives an empty string.
+				oReturn = Convert.ToString(SqlHelper.ExecuteScalar(cn, CommandType.Text, cmdText));
 
 				return oReturn;
 			}
@@ -913,21 +909,25 @@ namespace BELMEVEL.Analytics.BusinessObjects
 			try
 			{
 				string CnnStr;
+				// The builder quotes each value, so a semicolon or an equals sign in a name or
+				// password stays part of that value.
+				SqlConnectionStringBuilder Builder = new SqlConnectionStringBuilder();
+				Builder["Data Source"] = ServerName;
+				Builder["Initial Catalog"] = DataBaseName;
 
 				if (UseNTSecurity)
 				{
 					// With integrated security the login id and password are not placed in the
 					// connection string, so callers may pass any values for them, but they must
 					// not be null because the log call above reads Password.Length.
-					CnnStr = string.Format("Data Source={0};Initial Catalog={1};Integrated Security=SSPI;", ServerName, DataBaseName);
+					Builder["Integrated Security"] = "SSPI";
 				}
 				else
 				{
-					// Values are inserted into the connection string as they stand, so a password
-					// or name containing a semicolon or an equals sign changes how the string is
-					// parsed.
-					CnnStr = string.Format("Data Source={0};Initial Catalog={1};User Id={2};Password={3};", ServerName, DataBaseName, LoginId, Password);
+					Builder["User Id"] = LoginId;
+					Builder["Password"] = Password;
 				}
+				CnnStr = Builder.ConnectionString;
 
 				// The connection is returned unopened. Callers either open it themselves, as
 				// CallExecuteNonQueryTrans does, or pass it to SqlHelper, and every caller closes

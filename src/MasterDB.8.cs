@@ -957,11 +957,10 @@ namespace BELMEVEL.Analytics.BusinessObjects
                     /* Template_Id */
                     commandParameters[0] = Helper.NewParameter("@Template_Id", SqlDbType.BigInt, TemplateId);
 
-                    // The definitions go before the master row. If this call throws, the master
-                    // delete is skipped and an error string is returned. Its own return value is
-                    // not checked.
-                    Definitions.DeleteByTemplate(TemplateId);
-                    // This runs only after the definitions call has returned without throwing.
+                    // The definitions go before the master row. If their delete fails, the master
+                    // delete is skipped and that error string is returned.
+                    string DefinitionsError = Definitions.DeleteByTemplate(TemplateId);
+                    if (DefinitionsError != string.Empty) return DefinitionsError;
                     Helper.CallExecuteNonQuery("sysaf_TemplateMaster_Delete", commandParameters);
                     return string.Empty;
                 }

@@ -129,9 +129,8 @@ namespace BELMEVEL.Analytics.BusinessObjects
 				if (LogClass.ServerLogRequired)
 				{
 					// The password is logged only as asterisks of the same length, e.g. "abc" is
-					// logged as "***". This runs before the try block, so a null Password throws
-					// to the caller whenever logging is on.
-					start = LogClass.WriteMethodStart(ClassName, MethodName, CompanyId, CompanyCode, Description, SqlServer, UseNtSecurity, LoginId, "".PadRight(Password.Length,'*'), Database, Enabled, OperCredentials, Version);
+					// logged as "***"; a null Password is logged as "".
+					start = LogClass.WriteMethodStart(ClassName, MethodName, CompanyId, CompanyCode, Description, SqlServer, UseNtSecurity, LoginId, "".PadRight(Password == null ? 0 : Password.Length,'*'), Database, Enabled, OperCredentials, Version);
 				}
 				try
 				{

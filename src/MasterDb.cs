@@ -283,10 +283,10 @@ namespace BELMEVEL.Analytics.BusinessObjects
 
                     // The cube and dimension links are removed before the master row. Keep this
                     // order so no link rows are left referring to a deleted object.
-                    Cubes.Delete(AnalysisId);
-                    Dimensions.Delete(AnalysisId);
-                    // This procedure runs only if the two link deletes above return without
-                    // throwing.
+                    string LinkError = Cubes.Delete(AnalysisId);
+                    if (LinkError == string.Empty) LinkError = Dimensions.Delete(AnalysisId);
+                    // The master row stays, and the error is returned, when a link delete failed.
+                    if (LinkError != string.Empty) return LinkError;
                     Helper.CallExecuteNonQuery("sysaf_AnalysisObjectMaster_Delete", Parms);
                     return string.Empty;
                 }
@@ -723,11 +723,9 @@ namespace BELMEVEL.Analytics.BusinessObjects
                 if (LogClass.ServerLogRequired)
                 {
                     // The password is logged only as asterisks of the same length, for example
-                    // "abc" becomes "***". Password must therefore be non-null when logging is on,
-                    // or this line throws before the try block and the call escapes as an
-                    // exception instead of an error data set.
+                    // "abc" becomes "***"; a null Password is logged as "".
                     dtStart = LogClass.WriteMethodStart(ClassName, MethodName,
-                        new object[] { SiteId, BookId, Description, Author, AuthorCode, HasPassword, "".PadRight(Password.Length, '*') });
+                        new object[] { SiteId, BookId, Description, Author, AuthorCode, HasPassword, "".PadRight(Password == null ? 0 : Password.Length, '*') });
                 }
 
                 try

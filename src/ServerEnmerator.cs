@@ -54,7 +54,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
                     // Level 101 makes each entry a SERVER_INFO_101. Passing -1 as the preferred
                     // length lets the API allocate as much as it needs. A null server means the
                     // local computer and a null domain means the primary domain.
-                    iReturn = NetServerEnum(server, 101, out buf, -1, ref entriesread, ref totalentries, ServerType, domain, resumehandle);
+                    iReturn = NetServerEnum(server, 101, out buf, -1, ref entriesread, ref totalentries, ServerType, domain, ref resumehandle);
                     // ERROR_MORE_DATA still delivers a filled buffer, so its entries are read as
                     // well.
                     if (iReturn == ERROR_SUCCESS || iReturn == ERROR_MORE_DATA)
@@ -230,7 +230,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 		   ref int totalentries,
 		   SV_101_TYPES ServerType,
 		   [MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPWStr)] string domain,
-		   int resumehandle);
+		   ref int resumehandle);
 
 
 		[DllImport("netapi32.dll", EntryPoint = "NetApiBufferFree")]

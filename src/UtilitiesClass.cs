@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Text;
 
+using System.Data.Common;
 using System.Data.SqlClient;
 using System.ServiceModel;
 using BELMEVEL.Analytics.Logging;
@@ -197,9 +198,10 @@ namespace BELMEVEL.Analytics.BusinessObjects
             {
                 if (FileName == string.Empty) { throw new Exception("File name not provided"); }
 
-                if (File.Exists(FileName))
+                string FilePath = CombineWithinFolder(Path.GetTempPath(), FileName);
+                if (File.Exists(FilePath))
                 {
-                    File.Delete(FileName);
+                    File.Delete(FilePath);
                 }
 
                 ReturnString = string.Empty;
@@ -324,7 +326,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
                     Command.CommandText = "SELECT collation_name from sys.databases WHERE name = @DatabaseName ";
                     Command.Parameters.Clear();
                     Command.Parameters.AddWithValue("@DatabaseName", (object)DatabaseName ?? DBNull.Value);
-                    strReturnValue = Command.ExecuteScalar().ToString();
+                    strReturnValue = Convert.ToString(Command.ExecuteScalar());
                 }
                 return strReturnValue;
             }
@@ -348,7 +350,9 @@ namespace BELMEVEL.Analytics.BusinessObjects
 
             try
             {
-                string strScript = string.Format("create database {0} collate {1}", DatabaseName, Collation);
+                // The name is bracketed with its ] doubled; a collation name is letters, digits and _ only.
+                if (!System.Text.RegularExpressions.Regex.IsMatch(Collation, @"^\w+$")) { throw new Exception("Collation name is not valid"); }
+                string strScript = string.Format("create database [{0}] collate {1}", DatabaseName.Replace("]", "]]"), Collation);
                 if (Helper.SaveSqlScripts) { Helper.SaveSqlScriptToDisk(ServerName, UseNTSecurity, LoginId, Password, DatabaseName, strScript, false); }
 
                 Helper.CallExecuteNonQuery(ServerName, UseNTSecurity, LoginId, Password, string.Empty, strScript);
@@ -1022,9 +1026,15 @@ namespace BELMEVEL.Analytics.BusinessObjects
                     if (LogClass.ServerLogRequired) { LogClass.WriteMethodMessage(ClassName, methodName, string.Format("Creating the Olap database '{0}'", OlapDatabaseName)); }
 
                     Script = Script.Replace("BELMEVEL Analytics", OlapDatabaseName);
-                    Script = Script.Replace("Data Source=(Local)", string.Format("Data Source={0}", SQLServerName));
-                    Script = Script.Replace("Initial Catalog=SA61_DW_DB", string.Format("Initial Catalog={0}", SQLDatabaseName));
-                    if (!UseNtSecurity) { Script = Script.Replace("Integrated Security=SSPI", string.Format("User Id={0};Password={1}", SqlUser, SQLPassword)); }
+                    // Each value goes into the data source's connection string quoted where it needs it.
+                    StringBuilder Source = new StringBuilder(), Catalog = new StringBuilder(), Login = new StringBuilder();
+                    DbConnectionStringBuilder.AppendKeyValuePair(Source, "Data Source", SQLServerName);
+                    DbConnectionStringBuilder.AppendKeyValuePair(Catalog, "Initial Catalog", SQLDatabaseName);
+                    DbConnectionStringBuilder.AppendKeyValuePair(Login, "User Id", SqlUser);
+                    DbConnectionStringBuilder.AppendKeyValuePair(Login, "Password", SQLPassword);
+                    Script = Script.Replace("Data Source=(Local)", Source.ToString());
+                    Script = Script.Replace("Initial Catalog=SA61_DW_DB", Catalog.ToString());
+                    if (!UseNtSecurity) { Script = Script.Replace("Integrated Security=SSPI", Login.ToString()); }
 
                     string strVersion = DiscoverOlapServerVersion(OlapServerName);
                     strVersion = strVersion.Substring(0, strVersion.IndexOf('.'));

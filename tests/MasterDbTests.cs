@@ -397,6 +397,9 @@ namespace BELMEVEL.Analytics.Tests
             {
                 db.EnableLogging = true;
                 db.Company.SelectAll();
+                // With logging on, a null password (Windows authentication, no book password) is still saved.
+                Assert.Equal("", db.Company.Delete(Id(db.Company.Update(0, "NTSEC", "Windows", "sql1", true, "", null, "Db", true, false, "1.0"), "CompanyDetails", "Company_Id")));
+                Assert.Equal("", db.Book.DeleteByBook(Id(db.Book.Update(25, 0, "Open book", "Ann", "ANN", false, null), "BookDetails", "Book_Id")));
                 db.EnableLogging = false;
                 db.Cube.SelectAll();
                 string text = File.ReadAllText(log);

@@ -64,9 +64,9 @@ namespace BELMEVEL.Analytics.Tests
         [Fact]
         public void CreateProcessCloneAndDrop()
         {
-            Assert.Equal(string.Empty, _utilities.CreateOlap("sqlhost", "Site1DW", false, "user", "pw", "OLAP11", "Site1", CreateScript));
+            Assert.Equal(string.Empty, _utilities.CreateOlap("sqlhost", "Site1DW", false, "user", "p;w", "OLAP11", "Site1", CreateScript));
             string definition = File.ReadAllText(Directory.GetFiles(Path.Combine(_root, "OLAP11"), "*.xml").Single());
-            Assert.Contains("Data Source=sqlhost;Initial Catalog=Site1DW;User Id=user;Password=pw", definition);
+            Assert.Contains("Data Source=sqlhost;Initial Catalog=Site1DW;User Id=user;Password=\"p;w\"", definition);
             Assert.Equal(string.Empty, _utilities.RunOlapScript("OLAP11", "Site1", ProcessScript));
             Assert.Equal(string.Empty, _utilities.CloneDatabase("OLAP11", "Site1", "Site2"));
             Assert.Equal("Site2", _utilities.GetDatabaseId("OLAP11", "Site2"));

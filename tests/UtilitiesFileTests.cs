@@ -38,6 +38,18 @@ namespace BELMEVEL.Analytics.Tests
             Assert.StartsWith("<ErrorTable>", utilities.CopyBCPFilesToTemp("", new byte[] { 1 }));
             Assert.StartsWith("<ErrorTable>", utilities.CopyBCPFilesToTemp(Path.Combine("..", "escaped.dat"), new byte[] { 1 }));
             Assert.StartsWith("<ErrorTable>", utilities.DeleteFile(""));
+
+            string outside = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "outside-" + Guid.NewGuid() + ".dat");
+            File.WriteAllBytes(outside, new byte[] { 1 });
+            try
+            {
+                Assert.StartsWith("<ErrorTable>", utilities.DeleteFile(outside));
+                Assert.True(File.Exists(outside));
+            }
+            finally
+            {
+                File.Delete(outside);
+            }
         }
 
         [Fact]

@@ -34,6 +34,10 @@ namespace BELMEVEL.Analytics.Tests
             Assert.Equal("false", utilities.CheckValidSqlDatabase(sql.Server, false, sql.Login, sql.Password, "NoSuchSite"));
             Assert.Equal("Latin1_General_CI_AS", utilities.CheckSqlDatabaseCollation(sql.Server, false, sql.Login, sql.Password, db, "Latin1_General_CI_AS"));
             Assert.Contains("already exists", utilities.CreateSqlDatabase(sql.Server, false, sql.Login, sql.Password, db, "Latin1_General_CI_AS"));
+
+            // A name with a space, and a password with a semicolon and an equals sign, are plain values.
+            Assert.Equal("", utilities.CreateSqlDatabase(sql.Server, false, sql.Login, sql.Password, db + " 2024", "Latin1_General_CI_AS"));
+            Assert.Equal("true", utilities.CheckValidSqlDatabase(sql.Server, false, sql.Login, "pa;ss=word", db + " 2024"));
         }
 
         [Fact]

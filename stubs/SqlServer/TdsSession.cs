@@ -197,7 +197,7 @@ sealed class TdsSession(TcpClient client)
         reply.Done(0xFD, 0, 0, 0);
     }
 
-    static readonly Regex CreateDatabase = new(@"^\s*create\s+database\s+\[?(\w+)\]?(?:\s+collate\s+(\w+))?\s*;?\s*$", RegexOptions.IgnoreCase);
+    static readonly Regex CreateDatabase = new(@"^\s*create\s+database\s+(\w+|\[(?:[^\]]|\]\])+\])(?:\s+collate\s+(\w+))?\s*;?\s*$", RegexOptions.IgnoreCase);
     static readonly Regex CreateRoutine = new(@"^\s*(?:--[^\n]*\n\s*)*create\s+(proc|procedure|function)\s+(?:\[?dbo\]?\.)?\[?(\w+)\]?", RegexOptions.IgnoreCase);
 
     // A batch or sp_executesql gives back every result set, a procedure its last one.
@@ -207,7 +207,7 @@ sealed class TdsSession(TcpClient client)
         int affected;
         Match m;
         if (procedure != null) (sets, affected) = Databases.Call(cn, procedure, args);
-        else if ((m = CreateDatabase.Match(sql)).Success) { Databases.Create(m.Groups[1].Value, m.Groups[2].Success ? m.Groups[2].Value : null); (sets, affected) = (new(), -1); }
+        else if ((m = CreateDatabase.Match(sql)).Success) { Databases.Create(Regex.Replace(m.Groups[1].Value, @"^\[|\]$", "").Replace("]]", "]"), m.Groups[2].Success ? m.Groups[2].Value : null); (sets, affected) = (new(), -1); }
         else if ((m = CreateRoutine.Match(sql)).Success)
         {
             // CREATE PROCEDURE / FUNCTION in T-SQL: kept as a routine of the database, not run.
