@@ -433,8 +433,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
       #region Class Variables
 
       /// <summary>
-      /// This prefix is also used by the nested SiteCompanyClass, whose log entries therefore carry
-      /// this name.
+      /// The nested SiteCompanyClass and SiteUserClass build their log names from this prefix.
       /// </summary>
       static string ClassName = MasterDb.ClassName + ".SiteClass";
 
@@ -469,9 +468,8 @@ namespace BELMEVEL.Analytics.BusinessObjects
           string MethodName = "SelectBySite";
           SqlParameter[] params1;
 
-          // ClassName is not declared in this nested class, so this resolves to the static field
-          // of the enclosing SiteClass. Company calls are therefore logged under the SiteClass
-          // name.
+          // ClassName is this class's own, declared in its other part, so company calls are
+          // logged under SiteClass.SiteCompanyClass.
           if (LogClass.ServerLogRequired) StartTime = LogClass.WriteMethodStart(ClassName, MethodName, SiteId);
 
           try

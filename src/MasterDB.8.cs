@@ -796,8 +796,8 @@ namespace BELMEVEL.Analytics.BusinessObjects
                 /// <returns>list of TemplateDefinition Sources</returns>
                 public DataSet SelectAll(int TemplateId)
                 {
-                    // This nested class uses the enclosing TemplateClass's private ClassName, so
-                    // its log entries appear under TemplateClass.
+                    // ClassName is this class's own, declared in its other part, so its log
+                    // entries appear under TemplateClass.TemplateDefinitionsClass.
                     var start = DateTime.Now;
                     const string methodName = "SelectAll";
                     if (LogClass.ServerLogRequired)
@@ -832,7 +832,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
             #region TemplateClass Fields (1)
 
             /// <summary>
-            /// This name is also used for logging by the nested TemplateDefinitionsClass.
+            /// The nested TemplateDefinitionsClass builds its log name from this one.
             /// </summary>
             private static string ClassName = MasterDb.ClassName + ".TemplateClass";
 

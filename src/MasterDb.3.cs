@@ -12,8 +12,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 		public partial class CubeClass
 		{
 			/// <summary>
-			/// CubeDimensionsClass declares no ClassName of its own, so its log entries use this
-			/// name.
+			/// The nested classes build their own log names from this one.
 			/// </summary>
 			private static string ClassName = MasterDb.ClassName + ".CubeClass";
 
@@ -142,8 +141,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 			public partial class CubeDimensionsClass
 			{
 				/// <summary>
-				/// Has no ClassName field, so logging inside resolves ClassName to the enclosing
-				/// CubeClass's name.
+				/// Its ClassName, declared in its other part, nests under CubeClass's name.
 				/// </summary>
 				public CubeDimensionsClass()	{}
 			

@@ -637,8 +637,8 @@ namespace BELMEVEL.Analytics.BusinessObjects
       public partial class UserCubeClass
       {
         /// <summary>
-        /// Cube rights per user and per site, handled the same way as books. The ClassName used in
-        /// the log calls is resolved from the enclosing scope.
+        /// Cube rights per user and per site, handled the same way as books. Its ClassName is
+        /// declared in its other part, with Delete.
         /// </summary>
         public UserCubeClass ()
         {
