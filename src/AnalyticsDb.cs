@@ -463,9 +463,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
                     Period9, Period10, Period11, Period12);
             try
             {
-                string result = string.Empty;
-
-                result = UpdateFiscalPeriod(SQLServer, NTSecurity,
+                string result = UpdateFiscalPeriod(SQLServer, NTSecurity,
                     SQLLoginId, SQLPassword, SQLDatabase, 1, Period1);
                 if (!String.IsNullOrEmpty(result))
                     return result;

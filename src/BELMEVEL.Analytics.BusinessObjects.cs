@@ -270,7 +270,6 @@ namespace BELMEVEL.Analytics.BusinessObjects
 				{
 					BELMEVELEncryption objEncryption = new BELMEVELEncryption();
 					sPassword = objEncryption.DecryptString(EncryptedPassword);
-					objEncryption = null;
 				}
 
 				// Trim also strips spaces that are really part of the password, so a stored
@@ -628,9 +627,8 @@ namespace BELMEVEL.Analytics.BusinessObjects
 				{
 					tr.Rollback();
 				}
-				catch(Exception ex1)
+				catch(Exception)
 				{
-					string sDummy = ex1.Message;
 				}
 
 				// A bare throw keeps the original stack trace, unlike the "throw ex" used by the
@@ -854,13 +852,9 @@ namespace BELMEVEL.Analytics.BusinessObjects
 
 			try
 			{
-				string oReturn = string.Empty;
-
 				cn = GetConnectionString(ServerName, UseNTSecurity, LoginId, Password, DatabaseName);
 				// A command that returns no rows, or a null first column, gives an empty string.
-				oReturn = Convert.ToString(SqlHelper.ExecuteScalar(cn, CommandType.Text, cmdText));
-
-				return oReturn;
+				return Convert.ToString(SqlHelper.ExecuteScalar(cn, CommandType.Text, cmdText));
 			}
 			catch (Exception ex)
 			{
@@ -908,7 +902,6 @@ namespace BELMEVEL.Analytics.BusinessObjects
 
 			try
 			{
-				string CnnStr;
 				// The builder quotes each value, so a semicolon or an equals sign in a name or
 				// password stays part of that value.
 				SqlConnectionStringBuilder Builder = new SqlConnectionStringBuilder();
@@ -927,14 +920,11 @@ namespace BELMEVEL.Analytics.BusinessObjects
 					Builder["User Id"] = LoginId;
 					Builder["Password"] = Password;
 				}
-				CnnStr = Builder.ConnectionString;
 
 				// The connection is returned unopened. Callers either open it themselves, as
 				// CallExecuteNonQueryTrans does, or pass it to SqlHelper, and every caller closes
 				// it in its finally block.
-				SqlConnection cn = new SqlConnection(CnnStr);
-
-				return cn;
+				return new SqlConnection(Builder.ConnectionString);
 			}
 			catch (Exception ex)
 			{

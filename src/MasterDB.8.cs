@@ -168,7 +168,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
                             LogClass.WriteMethodException(ClassName, methodName, ex.Message, start);
                         // Failures return a data set built by Helper.ErrorDataSet instead of
                         // throwing, so callers must check the result before reading rows.
-                        return Helper.ErrorDataSet(ex.Message, ex.StackTrace); ;
+                        return Helper.ErrorDataSet(ex.Message, ex.StackTrace);
                     }
                     finally
                     {
@@ -365,7 +365,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
                 {
                     if (LogClass.ServerLogRequired)
                         LogClass.WriteMethodException(ClassName, methodName, ex.Message, start);
-                    return Helper.ErrorDataSet(ex.Message, ex.StackTrace); ;
+                    return Helper.ErrorDataSet(ex.Message, ex.StackTrace);
                 }
                 finally
                 {
@@ -450,7 +450,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
                 {
                     if (LogClass.ServerLogRequired)
                         LogClass.WriteMethodException(ClassName, methodName, ex.Message, start);
-                    return Helper.ErrorDataSet(ex.Message, ex.StackTrace); ;
+                    return Helper.ErrorDataSet(ex.Message, ex.StackTrace);
                 }
                 finally
                 {
@@ -642,7 +642,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
                 {
                     if (LogClass.ServerLogRequired)
                         LogClass.WriteMethodException(ClassName, methodName, ex.Message, start);
-                    return Helper.ErrorDataSet(ex.Message, ex.StackTrace); ;
+                    return Helper.ErrorDataSet(ex.Message, ex.StackTrace);
                 }
                 finally
                 {

@@ -53,9 +53,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 
         try
         {
-          DataSet ret = Helper.CallFillDataSet ( "sysaf_UserMaster_Select", "OperatorDetails", null );
-
-          return ret;
+          return Helper.CallFillDataSet ( "sysaf_UserMaster_Select", "OperatorDetails", null );
         }
         catch ( Exception ex )
         {
@@ -88,9 +86,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 
           parameters[0] = Helper.NewParameter ( "@User_Id", SqlDbType.BigInt, UserId );
 
-          DataSet ret = Helper.CallFillDataSet ( "sysaf_UserMaster_Select", "OperatorDetails", parameters );
-
-          return ret;
+          return Helper.CallFillDataSet ( "sysaf_UserMaster_Select", "OperatorDetails", parameters );
         }
         catch ( Exception ex )
         {
@@ -123,9 +119,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 
           parameters[0] = Helper.NewParameter ( "@User_Code", SqlDbType.VarChar, 20, UserCode );
 
-          DataSet ret = Helper.CallFillDataSet ( "sysaf_UserMaster_Select", "OperatorDetails", parameters );
-
-          return ret;
+          return Helper.CallFillDataSet ( "sysaf_UserMaster_Select", "OperatorDetails", parameters );
         }
         catch ( Exception ex )
         {
@@ -179,9 +173,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
           // The lock reason is sent as a varchar of 250.
           parameters[13] = Helper.NewParameter ( "@User_LockedReason", SqlDbType.VarChar, 250, LockedReason );
 
-          DataSet ret = Helper.CallFillDataSet ( "sysaf_UserMaster_Update", "OperatorDetails", parameters );
-
-          return ret;
+          return Helper.CallFillDataSet ( "sysaf_UserMaster_Update", "OperatorDetails", parameters );
         }
         catch ( Exception ex )
         {
@@ -277,9 +269,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 
           try
           {
-            DataSet ret = Helper.CallFillDataSet ( "sysaf_UserBooks_Select", "UserBookDetails", null );
-
-            return ret;
+            return Helper.CallFillDataSet ( "sysaf_UserBooks_Select", "UserBookDetails", null );
           }
           catch ( Exception ex )
           {
@@ -312,9 +302,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 
             parameters[0] = Helper.NewParameter ( "@User_Id", SqlDbType.BigInt, UserId );
 
-            DataSet ret = Helper.CallFillDataSet ( "sysaf_UserBooks_Select", "UserBookDetails", parameters );
-
-            return ret;
+            return Helper.CallFillDataSet ( "sysaf_UserBooks_Select", "UserBookDetails", parameters );
           }
           catch ( Exception ex )
           {
@@ -347,9 +335,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 
             parameters[0] = Helper.NewParameter ( "@Site_Id", SqlDbType.BigInt, SiteId );
 
-            DataSet ret = Helper.CallFillDataSet ( "sysaf_UserBooks_Select", "UserBookDetails", parameters );
-
-            return ret;
+            return Helper.CallFillDataSet ( "sysaf_UserBooks_Select", "UserBookDetails", parameters );
           }
           catch ( Exception ex )
           {
@@ -660,9 +646,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 
           try
           {
-            DataSet ret = Helper.CallFillDataSet ( "sysaf_UserCubes_Select", "UserCubeDetails", null );
-
-            return ret;
+            return Helper.CallFillDataSet ( "sysaf_UserCubes_Select", "UserCubeDetails", null );
           }
           catch ( Exception ex )
           {
@@ -695,9 +679,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 
             parameters[0] = Helper.NewParameter ( "@User_Id", SqlDbType.BigInt, UserId );
 
-            DataSet ret = Helper.CallFillDataSet ( "sysaf_UserCubes_Select", "UserCubeDetails", parameters );
-
-            return ret;
+            return Helper.CallFillDataSet ( "sysaf_UserCubes_Select", "UserCubeDetails", parameters );
           }
           catch ( Exception ex )
           {
@@ -730,9 +712,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 
             parameters[0] = Helper.NewParameter ( "@Site_Id", SqlDbType.BigInt, SiteId );
 
-            DataSet ret = Helper.CallFillDataSet ( "sysaf_UserCubes_Select", "UserCubeDetails", parameters );
-
-            return ret;
+            return Helper.CallFillDataSet ( "sysaf_UserCubes_Select", "UserCubeDetails", parameters );
           }
           catch ( Exception ex )
           {

@@ -37,20 +37,17 @@ namespace BELMEVEL.Analytics.BusinessObjects
                 int totalentries;
                 int iReturn;
                 IntPtr buf;
-                IntPtr pBuffer;
                 string server = null;
                 string domain = null;
-                ArrayList imageList;
+                ArrayList serverNames;
                 int resumehandle = 0;
                 
-                imageList = new ArrayList();
+                serverNames = new ArrayList();
                 entriesread = 0;
                 totalentries = 0;
 
                 do
                 {
-                    buf = new IntPtr();
-
                     // Level 101 makes each entry a SERVER_INFO_101. Passing -1 as the preferred
                     // length lets the API allocate as much as it needs. A null server means the
                     // local computer and a null domain means the primary domain.
@@ -63,13 +60,11 @@ namespace BELMEVEL.Analytics.BusinessObjects
                         // If so, enumerate the results.
                         if (entriesread > 0)
                         {
-                            pBuffer = buf;
-
                             // Entries lie back to back, and the offset advances by the marshaled
                             // struct size. That size is 24 bytes in a 32-bit process and 40 in a
                             // 64-bit one, since pointers grow and padding is added. ToInt64 keeps
                             // the arithmetic valid in both.
-                            long offset = pBuffer.ToInt64();
+                            long offset = buf.ToInt64();
                             var siInfo = new SERVER_INFO_101();
 
                             for (int i = 0; i < entriesread; i++)
@@ -78,7 +73,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
                                 offset = offset + Marshal.SizeOf(siInfo);
                                 // Only the name is kept. Platform, version, type and comment are
                                 // discarded.
-                                imageList.Add(siInfo.lpszServerName);
+                                serverNames.Add(siInfo.lpszServerName);
                             }
                         }
                     }
@@ -89,7 +84,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
                 }
                 while (entriesread < totalentries && entriesread != 0);
 
-                return imageList;
+                return serverNames;
             }
             catch (Exception e)
             {

@@ -56,9 +56,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
             parameters[2] = Helper.NewParameter ( "@Template_Measured", SqlDbType.VarChar, 50, Description );
             parameters[3] = Helper.NewParameter ( "@Template_OlapStatement", SqlDbType.VarChar, 8000, MDXStatement );
 
-            DataSet ret = Helper.CallFillDataSet ( "sysaf_TemplateDefinitions_Update", "TemplateDefinitionsDetails", parameters );
-
-            return ret;
+            return Helper.CallFillDataSet ( "sysaf_TemplateDefinitions_Update", "TemplateDefinitionsDetails", parameters );
           }
           catch ( Exception ex )
           {

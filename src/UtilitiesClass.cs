@@ -112,18 +112,18 @@ namespace BELMEVEL.Analytics.BusinessObjects
                 DataSet OutputDataSet = new DataSet();
                 DataTable OutputTable = OutputDataSet.Tables.Add("Table1");
                 OutputTable.Columns.Add("Name");
-                ServerEnmerator Servers = new ServerEnmerator();
-                ArrayList Temp = Servers.GetServerList(ServerEnmerator.SV_101_TYPES.SV_TYPE_SERVER);
-                bool Target = false;
-                for (int index = 0; index < Temp.Count; index++)
+                ServerEnmerator Enumerator = new ServerEnmerator();
+                ArrayList ServerNames = Enumerator.GetServerList(ServerEnmerator.SV_101_TYPES.SV_TYPE_SERVER);
+                bool MachineListed = false;
+                for (int index = 0; index < ServerNames.Count; index++)
                 {
-                    OutputTable.Rows.Add(new string[] { Temp[index].ToString() });
-                    if (!Target)
+                    OutputTable.Rows.Add(new string[] { ServerNames[index].ToString() });
+                    if (!MachineListed)
                     {
-                        Target = string.Compare(Temp[index].ToString().ToUpper(), Environment.MachineName) == 0;
+                        MachineListed = string.Compare(ServerNames[index].ToString().ToUpper(), Environment.MachineName) == 0;
                     }
                 }
-                if (!Target)
+                if (!MachineListed)
                 {
                     OutputDataSet.Tables[0].Rows.Add(new string[] { Environment.MachineName });
                 }
@@ -549,16 +549,16 @@ namespace BELMEVEL.Analytics.BusinessObjects
 
             try
             {
-                SqlServerLocator Temp = new SqlServerLocator();
-                string[] TempServers = Temp.GetServers();
+                SqlServerLocator Locator = new SqlServerLocator();
+                string[] Servers = Locator.GetServers();
                 DataSet OutputDataSet = new DataSet();
                 DataTable OutputTable = OutputDataSet.Tables.Add("Table1");
                 OutputTable.Columns.Add("Name");
-                if (TempServers != null)
+                if (Servers != null)
                 {
-                    for (int index = 0; index < TempServers.Length; index++)
+                    for (int index = 0; index < Servers.Length; index++)
                     {
-                        OutputTable.Rows.Add(new string[] { TempServers[index] });
+                        OutputTable.Rows.Add(new string[] { Servers[index] });
                     }
                 }
 
@@ -748,7 +748,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
             if (LogClass.ServerLogRequired) { start = LogClass.WriteMethodStart(ClassName, methodName, SiteDescription, ServerName, DatabaseName, UseNTSecurity, LoginId, "".PadRight(Password.Length, '*')); }
 
             string ReturnString = string.Empty;
-            string tempFileName = string.Empty, line = string.Empty, strUpper = string.Empty, strTableName = string.Empty, strSql = string.Empty;
+            string tempFileName = string.Empty, line = string.Empty, strLower = string.Empty, strTableName = string.Empty, strSql = string.Empty;
             object strmessage = null;
             _ConvertSiteCount = _ConvertSiteMax = 0;
             StringBuilder sb = new StringBuilder();
@@ -765,11 +765,11 @@ namespace BELMEVEL.Analytics.BusinessObjects
                 sqlCon = Helper.GetConnectionString(ServerName, UseNTSecurity, LoginId, Password, DatabaseName);
                 string[] strLines = File.ReadAllLines(tempFileName);
                 var strList = new System.Collections.Generic.List<string>(strLines);
-                string StrFileName = Path.Combine(Path.GetTempPath(), @"BELMEVEL_Analytics_Debug");
-                int fileName = 0;
-                if (!Directory.Exists(StrFileName))
+                string StrDebugFolder = Path.Combine(Path.GetTempPath(), @"BELMEVEL_Analytics_Debug");
+                int fileNumber = 0;
+                if (!Directory.Exists(StrDebugFolder))
                 {
-                    Directory.CreateDirectory(StrFileName);
+                    Directory.CreateDirectory(StrDebugFolder);
                 }
                 for (int index = 0; index < strList.Count; index++)
                 {
@@ -777,19 +777,19 @@ namespace BELMEVEL.Analytics.BusinessObjects
                     if (!string.IsNullOrEmpty(line))
                     {
                         // Make a trimmed string that is all lower
-                        strUpper = line.ToLower().Trim();
+                        strLower = line.ToLower().Trim();
                         // Read the upgrade message line to the end of the string
-                        if (strUpper.StartsWith("-- impc7c status:")) { strTableName = line.Substring(18).Trim(); }
+                        if (strLower.StartsWith("-- impc7c status:")) { strTableName = line.Substring(18).Trim(); }
                         // Make sure we skip over comments and print statements in the sql file, otherwise they are added to the sbSQL
-                        if (!strUpper.StartsWith("--") && !strUpper.StartsWith("print '"))
+                        if (!strLower.StartsWith("--") && !strLower.StartsWith("print '"))
                         {
-                            if (strUpper == "go")
+                            if (strLower == "go")
                             {
-                                string MyscriptContent = sb.ToString();
-                                fileName = fileName + 1;
-                                File.WriteAllText($@"{StrFileName}\{fileName:D10}.sql", MyscriptContent);
+                                string ScriptContent = sb.ToString();
+                                fileNumber = fileNumber + 1;
+                                File.WriteAllText($@"{StrDebugFolder}\{fileNumber:D10}.sql", ScriptContent);
                                 _ConvertSiteCount++;
-                                if (!string.IsNullOrEmpty(MyscriptContent)) { BELMEVEL.Analytics.Data.SqlHelper.ExecuteNonQuery(sqlCon, CommandType.Text, MyscriptContent); }
+                                if (!string.IsNullOrEmpty(ScriptContent)) { BELMEVEL.Analytics.Data.SqlHelper.ExecuteNonQuery(sqlCon, CommandType.Text, ScriptContent); }
                                 sb.Clear();
                                 // Now know if the sql we executed failed i.e. if the column is not 9 for success.
                                 if (!string.IsNullOrEmpty(strTableName))
@@ -804,7 +804,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
                         }
                     }
                 }
-                Directory.Delete(StrFileName, true);
+                Directory.Delete(StrDebugFolder, true);
             }
             catch (Exception ex)
             {
@@ -837,8 +837,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 
             try
             {
-                string Temp = DiscoverOlapServerVersion(OLAPServerName);
-                return Temp;
+                return DiscoverOlapServerVersion(OLAPServerName);
             }
             catch (Exception ex)
             {
@@ -1255,7 +1254,6 @@ namespace BELMEVEL.Analytics.BusinessObjects
 
             try
             {
-                string PackageName = "Stage_" + SourceTable;
                 string strResult = string.Empty;
                 switch(SQLVer)
                 {
