@@ -112,8 +112,8 @@ namespace BELMEVEL.Analytics.BusinessObjects
                 DataSet OutputDataSet = new DataSet();
                 DataTable OutputTable = OutputDataSet.Tables.Add("Table1");
                 OutputTable.Columns.Add("Name");
-                ServerEnmerator Enumerator = new ServerEnmerator();
-                ArrayList ServerNames = Enumerator.GetServerList(ServerEnmerator.SV_101_TYPES.SV_TYPE_SERVER);
+                ServerEnumerator Enumerator = new ServerEnumerator();
+                ArrayList ServerNames = Enumerator.GetServerList(ServerEnumerator.SV_101_TYPES.SV_TYPE_SERVER);
                 bool MachineListed = false;
                 for (int index = 0; index < ServerNames.Count; index++)
                 {

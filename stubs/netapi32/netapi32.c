@@ -1,5 +1,5 @@
 /* Stands in for Windows' netapi32.dll (the network browser): NetServerEnum at level 101 and
- * NetApiBufferFree, as ServerEnmerator (src/ServerEnmerator.cs) calls them through
+ * NetApiBufferFree, as ServerEnumerator (src/ServerEnumerator.cs) calls them through
  * DllImport("netapi32.dll"). The network is the file named by the environment variable
  * NETAPI32_SERVERS, read on every call: a line a machine, its name, then its SV_TYPE bits in hex
  * (e.g. "ALPHA 8003"). With no such file the network has no machines. */

@@ -10,10 +10,10 @@ namespace BELMEVEL.Analytics.BusinessObjects
     /// Lists names of machines visible on the network through NetServerEnum in netapi32, filtered
     /// by server type bits.
     /// </summary>
-    internal class ServerEnmerator
+    internal class ServerEnumerator
     {
         #region Constructor
-        internal ServerEnmerator()
+        internal ServerEnumerator()
         {
         }
         #endregion
