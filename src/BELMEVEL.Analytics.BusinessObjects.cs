@@ -428,7 +428,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 
 			try
 			{
-				cn = GetConnectionString(ServerName, UseNTSecurity, LoginId, Password, DatabaseName);
+				cn = GetConnection(ServerName, UseNTSecurity, LoginId, Password, DatabaseName);
 
 				// The connection is passed unopened; it is still closed in the finally block
 				// whether or not SqlHelper opened it.
@@ -491,7 +491,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 
 			try
 			{
-				cn = GetConnectionString(ServerName, UseNTSecurity, LoginId, Password, DatabaseName);
+				cn = GetConnection(ServerName, UseNTSecurity, LoginId, Password, DatabaseName);
 
 				int intRowsAffected = SqlHelper.ExecuteNonQuery(cn, CommandType.StoredProcedure, ProcedureName, Parameters);
 
@@ -536,7 +536,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 			{
 				// Uses the static Master connection settings, which must be assigned before the
 				// first call; the same holds for the other overloads that take no server details.
-				cn = GetConnectionString(MasterSqlServer, MasterUseNTSecurity, MasterSqlLoginId, MasterSqlPassword, MasterDatabase);
+				cn = GetConnection(MasterSqlServer, MasterUseNTSecurity, MasterSqlLoginId, MasterSqlPassword, MasterDatabase);
 
 				int intRowsAffected = SqlHelper.ExecuteNonQuery(cn, CommandType.StoredProcedure, ProcedureName, Parameters);
 
@@ -593,7 +593,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 
 			try
 			{
-				cn = GetConnectionString(ServerName, UseNTSecurity, LoginId, Password, DatabaseName);
+				cn = GetConnection(ServerName, UseNTSecurity, LoginId, Password, DatabaseName);
 				cn.Open();
 				// Every piece of the script runs on this one transaction, so either all pieces
 				// commit together or a failure in any piece rolls back the ones already run.
@@ -686,7 +686,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 			{
 				DataSet ds = new DataSet(); 
 
-				cn = GetConnectionString(ServerName, UseNTSecurity, LoginId, Password, DatabaseName);
+				cn = GetConnection(ServerName, UseNTSecurity, LoginId, Password, DatabaseName);
 				SqlHelper.FillDataset(cn, CommandType.Text, cmdText, ds, new string[] { TableName });
 
 				return ds;
@@ -748,7 +748,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 			{
 				DataSet ds = new DataSet(); 
 
-				cn = GetConnectionString(ServerName, UseNTSecurity, LoginId, Password, DatabaseName);
+				cn = GetConnection(ServerName, UseNTSecurity, LoginId, Password, DatabaseName);
 				SqlHelper.FillDataset(cn, CommandType.StoredProcedure, ProcedureName, ds, new string[] { TableName }, Parameters);
 
 				return ds;
@@ -793,7 +793,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 			{
 				DataSet ds = new DataSet();
 
-				cn = GetConnectionString(MasterSqlServer, MasterUseNTSecurity, MasterSqlLoginId, MasterSqlPassword, MasterDatabase);
+				cn = GetConnection(MasterSqlServer, MasterUseNTSecurity, MasterSqlLoginId, MasterSqlPassword, MasterDatabase);
 				SqlHelper.FillDataset(cn, CommandType.StoredProcedure, ProcedureName, ds, new string[] { TableName }, Parameters);
 
 				return ds;
@@ -852,7 +852,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 
 			try
 			{
-				cn = GetConnectionString(ServerName, UseNTSecurity, LoginId, Password, DatabaseName);
+				cn = GetConnection(ServerName, UseNTSecurity, LoginId, Password, DatabaseName);
 				// A command that returns no rows, or a null first column, gives an empty string.
 				return Convert.ToString(SqlHelper.ExecuteScalar(cn, CommandType.Text, cmdText));
 			}
@@ -876,9 +876,9 @@ namespace BELMEVEL.Analytics.BusinessObjects
 
 		#endregion
 
-		#region GetConnectionString
+		#region GetConnection
 		/// <summary>
-		/// Get a connection string for a SQL database.
+		/// Get a connection to a SQL database.
 		/// </summary>
 		/// <param name="ServerName">The name of the SQL server.</param>
 		/// <param name="UseNTSecurity">A value indicating whether Windows or SQL authentication should be used.</param>
@@ -886,7 +886,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
 		/// <param name="Password">If SQL authentication is used then this is the password.  This is ignored if Windows authentication is used.</param>
 		/// <param name="DataBaseName">The name of the SQL database.</param>
 		/// <returns>Returns a SQL connection built from a valid connection string.</returns>
-		internal static SqlConnection GetConnectionString(string ServerName, bool UseNTSecurity, string LoginId, string Password, string DataBaseName)
+		internal static SqlConnection GetConnection(string ServerName, bool UseNTSecurity, string LoginId, string Password, string DataBaseName)
 		{
 			DateTime dtStart = System.DateTime.Now;
 			string MethodName = "GetConnectionString";

@@ -270,7 +270,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
             try
             {
                 string strReturnValue = "false";
-                using (TempConn = Helper.GetConnectionString(ServerName, UseNTSecurity, LoginId, Password, string.Empty))
+                using (TempConn = Helper.GetConnection(ServerName, UseNTSecurity, LoginId, Password, string.Empty))
                 {
                     TempConn.Open();
 
@@ -316,7 +316,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
             try
             {
                 string strReturnValue = "false";
-                using (TempConn = Helper.GetConnectionString(ServerName, UseNTSecurity, LoginId, Password, string.Empty))
+                using (TempConn = Helper.GetConnection(ServerName, UseNTSecurity, LoginId, Password, string.Empty))
                 {
                     TempConn.Open();
 
@@ -405,7 +405,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
             try
             {
                 string strScalar = string.Empty;
-                using (TempConn = Helper.GetConnectionString(ServerName, UseNTSecurity, LoginId, Password, string.Empty))
+                using (TempConn = Helper.GetConnection(ServerName, UseNTSecurity, LoginId, Password, string.Empty))
                 {
                     TempConn.Open();
 
@@ -489,7 +489,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
             try
             {
                 string strScalar = string.Empty;
-                using (TempConn = Helper.GetConnectionString(ServerName, UseNTSecurity, LoginId, Password, string.Empty))
+                using (TempConn = Helper.GetConnection(ServerName, UseNTSecurity, LoginId, Password, string.Empty))
                 {
                     TempConn.Open();
 
@@ -653,7 +653,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
             try
             {
                 string RecoveryMethod = string.Empty;
-                using (SqlConnection TempConn = Helper.GetConnectionString(ServerName, UseNTSecurity, LoginId, Password, string.Empty))
+                using (SqlConnection TempConn = Helper.GetConnection(ServerName, UseNTSecurity, LoginId, Password, string.Empty))
                 {
                     SqlCommand Command = new SqlCommand("SELECT recovery_model_desc FROM sys.databases WHERE name = @DatabaseName", TempConn);
                     Command.Parameters.AddWithValue("@DatabaseName", (object)DatabaseName ?? DBNull.Value);
@@ -762,7 +762,7 @@ namespace BELMEVEL.Analytics.BusinessObjects
                 tempFileName = CombineWithinFolder(filepath, "BELMEVELAnalytics7_Conversion_" + SiteDescription + ".sql");
                 if (File.Exists(tempFileName)) File.Delete(tempFileName);
                 File.WriteAllText(tempFileName, SqlScript);
-                sqlCon = Helper.GetConnectionString(ServerName, UseNTSecurity, LoginId, Password, DatabaseName);
+                sqlCon = Helper.GetConnection(ServerName, UseNTSecurity, LoginId, Password, DatabaseName);
                 string[] strLines = File.ReadAllLines(tempFileName);
                 var strList = new System.Collections.Generic.List<string>(strLines);
                 string StrDebugFolder = Path.Combine(Path.GetTempPath(), @"BELMEVEL_Analytics_Debug");
